@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public partial class FireballButtonShuriken : MonoBehaviour {
+    public FireballButtonShuriken() {
+        speed = 200;
+    }
+
+    public virtual void OnMouseDown() {
+        ((Component)fireball).transform.position = new Vector3((float)UnityEngine.Random.Range(-4, 4), 10F, (float)UnityEngine.Random.Range(3, 13));
+        fireball.Play();
+    }
+
+    public virtual void Main() {
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AudioPlaylistScript:MonoBehaviour
+{	
+
+	/*The list of songs that I want to implement*/
+	public List<AudioClip> playlist;
+	
+	/*The sound source used to play the song*/
+	public AudioSource audiosource;
+
+	/*the index of the song that is currently played*/	
+	public int index;
+
+
+	private void PlayOneShotPlaylist ()
+	{
+		audiosource.PlayOneShot (playlist [index]);
+		index++;
+
+		if (index == playlist.Count) {
+			index = 0;
+		}
+	}
+
+}
