@@ -3,6 +3,9 @@ using UnityEngine;
 
 [Serializable]
 public partial class FireballButtonShuriken : MonoBehaviour {
+    public int speed;
+    public ParticleSystem fireball;
+
     public FireballButtonShuriken() {
         speed = 200;
     }
