@@ -13,6 +13,13 @@ public class AudioPlaylistScript:MonoBehaviour
 	/*the index of the song that is currently played*/	
 	public int index;
 
+	/*Plays the next song once the one before has ended*/
+	private void Update ()
+	{
+		if (!audiosource.isPlaying) {
+			PlayOneShotPlaylist ();
+		}
+	}
 
 	private void PlayOneShotPlaylist ()
 	{

@@ -88,8 +88,14 @@ public class Character : MonoBehaviour
         this.PlayerIndex = index;
         this._currentEnergy = this._initEnergy;
         this._uiPlayer.SetEnergy(this._currentEnergy * 100 / this._maxEnergy);
-        InputManager.Instance.Fire1.AddListener(delegate (int i) { this.Attack(i, this._mainAttack); });
-        InputManager.Instance.Fire2.AddListener(delegate (int i) { this.Attack(i, this._secondaryAttack); });
+        InputManager.Instance.Fire1.AddListener(this._fire1 = delegate (int i) { this.Attack(i, this._mainAttack); });
+        InputManager.Instance.Fire2.AddListener(this._fire2 = delegate (int i) { this.Attack(i, this._secondaryAttack); });
+    }
+
+    void OnDestroy()
+    {
+        InputManager.Instance.Fire1.RemoveListener(this._fire1);
+        InputManager.Instance.Fire2.RemoveListener(this._fire2);
     }
 
     public void GetHit(float force)
@@ -246,5 +252,7 @@ public class Character : MonoBehaviour
     private float _currentMultiplier = 1;
 
     private int _multiplierValue;
+
+    private UnityEngine.Events.UnityAction<int> _fire1, _fire2;
     #endregion
 }

@@ -97,6 +97,7 @@ public class GameManager : Singleton<GameManager>
         yield return new WaitForSeconds(timer);
         this.Reset.Invoke();
         this.PlayerCharacters.ForEach(i => Destroy(i.gameObject));
+        this.PlayerCharacters.Clear();
         this.IsRunning = false;
     }
 }
