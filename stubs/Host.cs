@@ -59,7 +59,6 @@ public static class Host
                     script.Send("OnDestroy");
                 objects.Remove(go);
                 go.destroyed = true;
-                go.components.ForEach(c => c.destroyed = true);
             }
         }
     }
@@ -67,11 +66,7 @@ public static class Host
     // Forgets the whole scene, silently, for a fresh one.
     public static void Clear()
     {
-        foreach (var go in objects)
-        {
-            go.destroyed = true;
-            go.components.ForEach(c => c.destroyed = true);
-        }
+        objects.ForEach(go => go.destroyed = true);
         objects.Clear();
         doomed.Clear();
         routines.Clear();

@@ -18,9 +18,10 @@ public class Object
     // As in Unity, a destroyed object compares equal to null.
     public static bool operator ==(Object a, Object b)
     {
-        bool aNull = a is null || a.destroyed, bNull = b is null || b.destroyed;
+        bool aNull = Gone(a), bNull = Gone(b);
         return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
     }
+    static bool Gone(Object o) => o is null || o.destroyed || o is Component c && c.gameObject.destroyed;
     public static bool operator !=(Object a, Object b) => !(a == b);
     public override bool Equals(object other) => base.Equals(other);
     public override int GetHashCode() => base.GetHashCode();
