@@ -93,9 +93,13 @@ public class Jobs
     {
         Run("press ButtonA_P1", "axis CrosshairHorizontal1 1");
         var pivot = P(1).transform.FindChild("WeaponPivot");
-        Assert.Equal(0, pivot.eulerAngles.y);
+        Assert.Equal(270, pivot.eulerAngles.y, 2);
         Run("axis CrosshairVertical1 1");
         Assert.Equal(315, pivot.eulerAngles.y, 2);
+        Run("axis CrosshairHorizontal1 0");
+        Assert.Equal(0, pivot.eulerAngles.y, 2);
+        Run("axis CrosshairVertical1 0");
+        Assert.Equal(0, pivot.eulerAngles.y, 2);
     }
 
     [Fact]
@@ -243,5 +247,20 @@ public class Jobs
         Assert.NotSame(second, GameManager.Instance);
         Host.Clear();
         Assert.Same(InputManager.Instance, UnityEngine.Object.FindObjectOfType<InputManager>());
+
+        // Read by another script before its own Awake, the scene's manager stays.
+        var manager = new GameObject("GameManager");
+        manager.SetActive(false);
+        manager.AddComponent<ReadsManager>();
+        manager.AddComponent<GameManager>();
+        manager.SetActive(true);
+        Host.Frame();
+        Assert.Same(manager.GetComponent<GameManager>(), GameManager.Instance);
+        Assert.NotNull(GameManager.Instance.PlayerCharacters);
+    }
+
+    class ReadsManager : MonoBehaviour
+    {
+        void Awake() => Assert.NotNull(GameManager.Instance);
     }
 }

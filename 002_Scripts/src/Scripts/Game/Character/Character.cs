@@ -39,7 +39,7 @@ public class Character : MonoBehaviour
         float horizontal = Input.GetAxis("CrosshairHorizontal" + this.PlayerIndex);
         float vertical = Input.GetAxis("CrosshairVertical" + this.PlayerIndex);
         
-        if (horizontal != 0 && vertical != 0)
+        if (horizontal != 0 || vertical != 0)
         {
             float angle = (Mathf.Atan2(vertical, horizontal) * Mathf.Rad2Deg) - 90;
             this._weapon.parent.eulerAngles = new Vector3(0, angle, 0);

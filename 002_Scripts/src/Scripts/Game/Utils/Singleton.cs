@@ -25,7 +25,7 @@ public class Singleton<T> : MonoBehaviour where T : Component
     #region Methods
     virtual public void Awake()
     {
-        if (instance == null)
+        if (instance == null || instance == this)
         {
             instance = this as T;
             DontDestroyOnLoad(gameObject);
