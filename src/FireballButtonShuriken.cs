@@ -11,7 +11,7 @@ public partial class FireballButtonShuriken : MonoBehaviour {
     }
 
     public virtual void OnMouseDown() {
-        ((Component)fireball).transform.position = new Vector3((float)UnityEngine.Random.Range(-4, 4), 10F, (float)UnityEngine.Random.Range(3, 13));
+        fireball.transform.position = new Vector3(UnityEngine.Random.Range(-4, 4), 10F, UnityEngine.Random.Range(3, 13));
         fireball.Play();
     }
 

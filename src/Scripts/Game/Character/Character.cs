@@ -29,7 +29,7 @@ public class Character : MonoBehaviour
             this.RegenEnergy();
         }
 
-        this.SyncWidthUI();
+        this.SyncWithUI();
 
         if (Input.GetKey("space"))
         {
@@ -111,7 +111,7 @@ public class Character : MonoBehaviour
         this._uiPlayer = ui;
     }
 
-    private void SyncWidthUI()
+    private void SyncWithUI()
     {
         this._uiPlayer.SetEnergy(this._currentEnergy * 100 / this._maxEnergy);
         this._uiPlayer.SetBumpMultiplier(this._multiplierValue);
