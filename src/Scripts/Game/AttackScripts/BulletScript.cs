@@ -18,8 +18,6 @@ public class BulletScript : MonoBehaviour {
 
     void OnCollisionEnter(Collision other)
     {
-        ContactPoint contact = other.contacts[0];
-
         if (other.collider.tag == "Player")
         {
             this.gameObject.GetComponent<MeshRenderer>().enabled = false;
